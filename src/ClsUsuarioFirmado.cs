@@ -18,9 +18,13 @@ namespace Welvano
             return this.Exists("ID_UsuarioFirmado", ID_UsuarioFirmado);
         }
 
+        // The table keeps only the remembered user, so its rows go whatever ID_UsuarioFirmado holds.
         public int Delete()
         {
-            return 0;
+            using (var db = new ClsDbSupport())
+            {
+                return db.Conexion.Execute(string.Format("DELETE FROM {0}", Tabla));
+            }
         }
 
         public ClsUsuarioFirmado GetFirst()

@@ -212,11 +212,11 @@ namespace Welvano
       // folder.
       FileInfo file = new FileInfo(fullPath.Replace("/Welvano/", "/Welvano/Respaldo/"));
       if (!Directory.Exists(file.Directory.FullName)) { Directory.CreateDirectory(file.Directory.FullName); }
-      // The backup name is the apartment ID plus a timestamp to the second. File.Copy does not
-      // overwrite, so two photos of one apartment within the same second would throw.
+      // The backup name is the apartment ID plus a timestamp to the second. A second photo of one
+      // apartment within the same second replaces that backup.
       respaldoNuevoPath = file.Directory.FullName + @"/" + deptoActual.ID_Depto.ToString() + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".jpg";
 
-      File.Copy(fullPath, respaldoNuevoPath);
+      File.Copy(fullPath, respaldoNuevoPath, true);
       CerrarCamara();
       // The reading is saved only after the backup copy succeeded and the camera is closed.
       actualizaDeptoActual();

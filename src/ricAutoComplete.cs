@@ -32,8 +32,6 @@ namespace Welvano
                     case Device.Android:
                         _entText.FontFamily = "Droid Sans Mono";
                         break;
-                    case Device.WinPhone:
-                        break;
                     default:
                         break;
                 }
@@ -60,8 +58,6 @@ namespace Welvano
                         break;
                     case Device.Android:
                         nameTxt.FontFamily = "Droid Sans Mono";
-                        break;
-                    case Device.WinPhone:
                         break;
                     default:
                         break;

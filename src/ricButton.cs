@@ -18,8 +18,6 @@ namespace Welvano
                 case Device.Android:
                     this.FontFamily = "Droid Sans Mono";
                     break;
-                case Device.WinPhone:
-                    break;
                 default:
                     break;
             }

@@ -16,8 +16,6 @@ namespace Welvano
                 case Device.Android:
                     this.FontFamily = "Droid Sans Mono";
                     break;
-                case Device.WinPhone:
-                    break;
                 default:
                     break;
             }
