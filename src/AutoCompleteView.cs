@@ -61,7 +61,7 @@ namespace Welvano
             set { _lstSuggestions.BackgroundColor = value; }
         }
 
-        // The colours of the search button, shown only with ShowSearchButton.
+        // The search button's settings: ricAutoComplete turns the button off, and this view draws none.
         public bool ShowSearchButton { get; set; }
         public Color SearchTextColor { get; set; }
         public Color SearchBackgroundColor { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using Xunit;
 
@@ -56,6 +57,32 @@ namespace Welvano.Tests
 
                 Assert.Null(depto.SelectedItem);
                 Assert.Equal("", depto.Text);
+            }
+        }
+
+        [Fact]
+        public void RicAutoComplete_OfUsers_LoadsFromTheFirstLetter()
+        {
+            using (var telefono = new Telefono())
+            {
+                telefono.Entra();
+                var usuario = new ricAutoComplete { Type = "Usuario" };
+                usuario.Text = "l";
+                Assert.Equal(new[] { "Luis Soto (luis)" }, usuario.Suggestions.Cast<ClsUsuario>().Select(u => u.Texto));
+            }
+        }
+
+        [Fact]
+        public void RicEntry_Tipo_SetsItsColours()
+        {
+            using (var telefono = new Telefono())
+            {
+                telefono.Inicia();
+                var entrada = new ricEntry();
+                Assert.Equal(Color.FromHex("#cce6f3ff"), entrada.BackgroundColor);
+                entrada.Tipo = "Dark";
+                Assert.Equal(Color.White, entrada.TextColor);
+                Assert.Equal(Color.FromHex("#44000000"), entrada.BackgroundColor);
             }
         }
 
