@@ -44,7 +44,7 @@ namespace Xamarin.Forms.Platform.Android
         internal static readonly BlockingCollection<Action> MainThread = new BlockingCollection<Action>();
         internal static int MainThreadId = Thread.CurrentThread.ManagedThreadId;
 
-        public static Application Application { get; private set; }
+        private static Application Application;
 
         public static void LoadApplication(Application application)
         {
