@@ -225,8 +225,10 @@ namespace Welvano
 
     private void actualizaDeptoActual()
     {
-      ClsDbSupport dbSupport = new ClsDbSupport();
-      dbSupport.Depto_Update(this.deptoActual);
+      using (ClsDbSupport dbSupport = new ClsDbSupport())
+      {
+        dbSupport.Depto_Update(this.deptoActual);
+      }
       this.desplegarDatosDeDepartamento();
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xamarin.Forms;
 using Xunit;
 
@@ -25,6 +26,13 @@ namespace Welvano.Tests
             telefono.Ejecuta("toque " + punto);
         }
 
+        // Handles of this process open on the app's database.
+        private static int Conexiones(Telefono telefono)
+        {
+            string db = Path.Combine(telefono.Home, "Documents", "Welvano.db3");
+            return new DirectoryInfo("/proc/self/fd").GetFiles().Count(fd => fd.LinkTarget == db);
+        }
+
         [Fact]
         public void Capture_KeepsThePhotoAndItsBackupAndSavesTheReading()
         {
@@ -38,7 +46,10 @@ namespace Welvano.Tests
                 Assert.Equal(new Point(100, 120), lecturas.puntosConfirmados[0]);
                 Assert.Equal(new Point(900, 480), lecturas.puntosConfirmados[1]);
 
+                int abiertas = Conexiones(telefono);
                 telefono.Ejecuta("btnCapturarFoto");
+                // Saving the reading leaves no connection to the database open.
+                Assert.Equal(abiertas, Conexiones(telefono));
                 string foto = lecturas.deptoActual.Mle_Imagen_Ruta;
                 Assert.True(File.Exists(foto));
                 Assert.Single(Directory.GetFiles(Path.Combine(telefono.Home, "Welvano", "Respaldo"), "201_*.jpg"));
