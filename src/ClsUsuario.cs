@@ -21,7 +21,7 @@ namespace Welvano
         public string Usu_Contraseña{ get; set; }
 
         [Ignore]
-        public IEnumerable<ClsUsuario> lstUsusarioConcatenado { get; set; }
+        public IEnumerable<ClsUsuario> lstUsuarioConcatenado { get; set; }
 
         public bool Exists()
         {
@@ -59,11 +59,11 @@ namespace Welvano
                         , ClsCrypExt.DoubleHashString(Usu_Contraseña)
                     );
 
-                using (ClsDbSupport Usuario = new ClsDbSupport())
+                using (ClsDbSupport dbSupport = new ClsDbSupport())
                 {
-                    lstUsusarioConcatenado = Usuario.GetListDb<ClsUsuario>(Sentencia);
+                    lstUsuarioConcatenado = dbSupport.GetListDb<ClsUsuario>(Sentencia);
 
-                    foreach (var item in lstUsusarioConcatenado)
+                    foreach (var item in lstUsuarioConcatenado)
                     {
                         ClsDbSupport.ID_Usuario_Autenticado = item.ID_Usuario;
                     }
