@@ -19,8 +19,8 @@ namespace Welvano
                 this.ShowSearchButton = false;
                 this.SearchBackgroundColor = Color.FromHex("#cce6f3ff");
                 this.SuggestionBackgroundColor = Color.FromHex("#cce6f3ff");
-                this.Before_TextChanged += RicAutoComplete_TextChanged;
-                this.TextChanged += RicAutoComplete_TextChanged1;
+                this.Before_TextChanged += RicAutoComplete_Before_TextChanged;
+                this.TextChanged += RicAutoComplete_TextChanged;
 
                 this.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
                 _entText.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
@@ -78,12 +78,12 @@ namespace Welvano
             }
         }
 
-        private void RicAutoComplete_TextChanged1(object sender, TextChangedEventArgs e)
+        private void RicAutoComplete_TextChanged(object sender, TextChangedEventArgs e)
         {
             this._lstSuggestions.ItemTemplate = new DataTemplate(typeof(ricAutoComplete.Suggestion_CustomCell));
         }
 
-        private void RicAutoComplete_TextChanged(object sender, TextChangedEventArgs e)
+        private void RicAutoComplete_Before_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (this.Text.Length >= 2 | this.Type != "Edificio")
             {
@@ -99,16 +99,14 @@ namespace Welvano
                     using (var obj = new ClsUsuario())
                     {
                         obj.TextoBusqueda = this.Text.Replace("'", "''");
-                        var t = obj.GetAutocompleteList();
-                        this.Suggestions = t;
+                        this.Suggestions = obj.GetAutocompleteList();
                     }
                     break;
                 case "Edificio":
                     using (var obj = new ClsEdificio())
                     {
                         obj.TextoBusqueda = this.Text.Replace("'", "''");
-                        var t = obj.GetAutocompleteList();
-                        this.Suggestions = t;
+                        this.Suggestions = obj.GetAutocompleteList();
                     }
                     break;
                 case "Depto":
