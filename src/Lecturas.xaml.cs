@@ -16,15 +16,14 @@ namespace Welvano
     public float widthPorcentaje = 0.95f;
     public Point[] puntos = new Point[4];
     public Point[] puntosConfirmados = new Point[4];
-    public DateTime d = DateTime.Now;
+    public DateTime ultimoToque = DateTime.Now;
 
     public Lecturas()
     {
       this.InitializeComponent();
 
       var activity = (Activity)Forms.Context;
-      var window = activity.Window;
-      window.AddFlags(WindowManagerFlags.Fullscreen);
+      activity.Window.AddFlags(WindowManagerFlags.Fullscreen);
 
       //Eventos
       txtEdificio.SelectedItemChanged += delegate
@@ -267,20 +266,20 @@ namespace Welvano
     {
       // Taps less than 500 ms after the last accepted one are ignored, so one touch cannot set
       // both corners.
-      if ((DateTime.Now - d).TotalMilliseconds < 500) { return; }
+      if ((DateTime.Now - ultimoToque).TotalMilliseconds < 500) { return; }
       this.guardaPunto(x, y);
-      d = DateTime.Now;
+      ultimoToque = DateTime.Now;
     }
 
     private void guardaPunto(int x, int y)
     {
       // Selects which pair of corners a tap edits. Pair 0–1 is used at 0 or 180 degrees, pair 2–3
       // otherwise. cuadroCrea uses the same rule.
-      int z = (Cp.angleRotation == 0 || Cp.angleRotation == 180 ? 0 : 2);
+      int par = (Cp.angleRotation == 0 || Cp.angleRotation == 180 ? 0 : 2);
 
       // The first tap sets one corner and waits. The second tap sets the opposite corner, resets
       // the count and redraws the frame.
-      puntos[pointCount + z] = new Point(x, y);
+      puntos[pointCount + par] = new Point(x, y);
 
       if (this.pointCount == 0)
       {
@@ -297,7 +296,7 @@ namespace Welvano
       {
         this.pointCount = 0;
 
-        int z = (Cp.angleRotation == 0 || Cp.angleRotation == 180 ? 0 : 2);
+        int par = (Cp.angleRotation == 0 || Cp.angleRotation == 180 ? 0 : 2);
 
         try { if (myStackLayout.Children.Contains(this.box)) { myStackLayout.Children.Remove(this.box); } } catch { }
 
@@ -311,12 +310,12 @@ namespace Welvano
 
         // The corners may be tapped in any order. Min and Max give a top-left corner and a
         // non-negative width and height.
-        int x1 = (int)Math.Min(p[0 + z].X, p[1 + z].X);
-        int y1 = (int)Math.Min(p[0 + z].Y, p[1 + z].Y);
-        int x2 = (int)Math.Max(p[0 + z].X, p[1 + z].X);
-        int y2 = (int)Math.Max(p[0 + z].Y, p[1 + z].Y);
+        int x1 = (int)Math.Min(p[0 + par].X, p[1 + par].X);
+        int y1 = (int)Math.Min(p[0 + par].Y, p[1 + par].Y);
+        int x2 = (int)Math.Max(p[0 + par].X, p[1 + par].X);
+        int y2 = (int)Math.Max(p[0 + par].Y, p[1 + par].Y);
 
-        ShapeView box = new ShapeView()
+        this.box = new ShapeView()
         {
           ShapeType = ShapeType.Box,
           HeightRequest = (y2 - y1),
@@ -329,7 +328,6 @@ namespace Welvano
           Margin = new Thickness(x1 + leftMargin, y1, 0, 0)
         };
 
-        this.box = box;
         // Index 1 places the frame right after the preview at index 0.
         myStackLayout.Children.Insert(1, this.box);
       }
@@ -348,8 +346,7 @@ namespace Welvano
 
     private Point scalePunto(Point point)
     {
-      Point temp = new Point(this.scalePunto(point.X), this.scalePunto(point.Y));
-      return temp;
+      return new Point(this.scalePunto(point.X), this.scalePunto(point.Y));
     }
 
     private double scalePunto(double x)

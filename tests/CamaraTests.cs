@@ -22,7 +22,7 @@ namespace Welvano.Tests
 
         private static void Toca(Telefono telefono, Lecturas lecturas, string punto)
         {
-            lecturas.d = DateTime.MinValue;
+            lecturas.ultimoToque = DateTime.MinValue;
             telefono.Ejecuta("toque " + punto);
         }
 
