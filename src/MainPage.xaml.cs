@@ -213,9 +213,9 @@ namespace Welvano
                    Constraint.RelativeToParent((parent) =>
                    {
                        return parent.Width / 2 - (rWidthRequest / 2);
-                   }), Constraint.RelativeToParent((parent2) =>
+                   }), Constraint.RelativeToParent((parent) =>
                    {
-                       return parent2.Height / 2 - (rHeightRequest / 2);
+                       return parent.Height / 2 - (rHeightRequest / 2);
                    }));
 
             var vWidthRequest = myRelativelayout.Width / 3;
@@ -235,9 +235,9 @@ namespace Welvano
             Constraint.RelativeToParent((parent) =>
             {
                 return parent.Width / 2 - (vWidthRequest / 2);
-            }), Constraint.RelativeToParent((parent2) =>
+            }), Constraint.RelativeToParent((parent) =>
             {
-                return parent2.Height / 2 - (vHeightRequest / 2);
+                return parent.Height / 2 - (vHeightRequest / 2);
             }));
 
 
@@ -262,9 +262,9 @@ namespace Welvano
                Constraint.RelativeToParent((parent) =>
                {
                    return parent.Width / 2 - (lWidthRequest / 2);
-               }), Constraint.RelativeToParent((parent2) =>
+               }), Constraint.RelativeToParent((parent) =>
                {
-                   return parent2.Height / 2 - (lHeightRequest / 2);
+                   return parent.Height / 2 - (lHeightRequest / 2);
                }));
         }
 

@@ -30,12 +30,12 @@ namespace Welvano
 
         }
 
-        public void InitializeNativeView(View View)
+        public void InitializeNativeView(View view)
         {
             if (_NativeView == null)
             {
-                _NativeView = View;
-                NativeViewInitialized?.Invoke(this, View);
+                _NativeView = view;
+                NativeViewInitialized?.Invoke(this, view);
             }
         }
     }
