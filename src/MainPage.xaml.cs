@@ -105,18 +105,18 @@ namespace Welvano
                         Xamarin.Forms.NavigationPage.SetHasNavigationBar(nextpage, false);
                         Navigation.PushAsync(nextpage);
 
-                        ClsUsuarioFirmado obj2 = new ClsUsuarioFirmado();
-                        obj2.ID_UsuarioFirmado = 1;
-                        obj2.Usu_Alias = sUsu_Alias;
-                        obj2.Usu_Contraseña = sUsu_Contraseña;
-                        oSup.UsuarioFirmado_Update(obj2);
+                        ClsUsuarioFirmado usuarioFirmado = new ClsUsuarioFirmado();
+                        usuarioFirmado.ID_UsuarioFirmado = 1;
+                        usuarioFirmado.Usu_Alias = sUsu_Alias;
+                        usuarioFirmado.Usu_Contraseña = sUsu_Contraseña;
+                        oSup.UsuarioFirmado_Update(usuarioFirmado);
 
                     }
                     else
                     {
                         //Si ocurre un error y el usuario y pswd estaban guardadas borralas                        
-                        ClsUsuarioFirmado o = new ClsUsuarioFirmado();
-                        o.Delete();
+                        ClsUsuarioFirmado usuarioFirmado = new ClsUsuarioFirmado();
+                        usuarioFirmado.Delete();
                         DisplayAlert("Alerta", sErrorDesc, "OK");
                     }
 
