@@ -21,6 +21,8 @@ namespace Xamarin.Forms
         public static void Init(Activity activity)
         {
             Context = activity;
+            // Actions left by an earlier start; the app's own start may queue some before it is loaded.
+            while (PhonePlatform.MainThread.TryTake(out _)) { }
             Device.PlatformServices = new PlatformServices();
             Device.Info = new PhoneInfo();
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
@@ -50,7 +52,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             Application = application;
             MainThreadId = Thread.CurrentThread.ManagedThreadId;
-            while (MainThread.TryTake(out _)) { }
             Alerts.Clear();
             application.DescendantAdded += (s, e) => Enable(e.Element);
             Enable(application.MainPage);
